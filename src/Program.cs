@@ -1,0 +1,20 @@
+/*
+ * Entry point that runs the main form until it closes.
+ */
+using System;
+using System.Windows.Forms;
+
+namespace CloudSMSBackup
+{
+    static class Program
+    {
+        /// <summary>
+        /// The Compact Framework runs the message loop on an MTA thread.
+        /// </summary>
+        [MTAThread]
+        static void Main()
+        {
+            Application.Run(new frmMain());
+        }
+    }
+}
