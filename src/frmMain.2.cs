@@ -548,43 +548,4 @@ namespace CloudSMSBackup
 
         #endregion
     }
-
-    [ProtoContract]
-    internal class AppConfigurationData
-    {
-        [ProtoMember(1)]
-        public string EmailAccount
-        {
-            get;
-            set;
-        }
-
-        [ProtoMember(2)]
-        public string EmailAddress
-        {
-            get;
-            set;
-        }
-
-        [ProtoMember(3)]
-        public ItemStatus SendBackupFile
-        {
-            get;
-            set;
-        }
-
-        [ProtoMember(4)]
-        public ItemStatus DeleteMessages
-        {
-            get;
-            set;
-        }
-
-        [ProtoMember(5)]
-        public ItemStatus SyncNow
-        {
-            get;
-            set;
-        }
-    }
 }

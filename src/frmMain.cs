@@ -47,9 +47,9 @@ namespace CloudSMSBackup
         /// Working folder beside the executable; it holds error.txt, app.config, the per-contact
         /// text files and the zip.
         /// </summary>
-        private string dataPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\data\\";
+        private string dataPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + Path.DirectorySeparatorChar + "data" + Path.DirectorySeparatorChar;
         private string backupFileName = "";
-        private string langPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\";
+        private string langPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + Path.DirectorySeparatorChar;
         /// <summary>
         /// Two-letter culture code that picks the language file, such as "de" for de.ini; en.ini is
         /// used when that file is absent.
@@ -859,5 +859,51 @@ namespace CloudSMSBackup
         }
         #endregion
 
+    }
+
+    [ProtoContract]
+    internal class AppConfigurationData
+    {
+        [ProtoMember(1)]
+        public string EmailAccount
+        {
+            get;
+            set;
+        }
+
+        [ProtoMember(2)]
+        public string EmailAddress
+        {
+            get;
+            set;
+        }
+
+        [ProtoMember(3)]
+        public ItemStatus SendBackupFile
+        {
+            get;
+            set;
+        }
+
+        [ProtoMember(4)]
+        public ItemStatus DeleteMessages
+        {
+            get;
+            set;
+        }
+
+        [ProtoMember(5)]
+        public ItemStatus SyncNow
+        {
+            get;
+            set;
+        }
+
+        [ProtoMember(6)]
+        public ItemStatus SaveLast3
+        {
+            get;
+            set;
+        }
     }
 }
