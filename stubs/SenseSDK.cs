@@ -80,16 +80,17 @@ namespace StedySoft.SenseSDK
     /// <summary>
     /// An item of the list: a line of text above the item's own control.
     /// </summary>
-    public class SenseItem : Panel
+    public class SenseItem<T> : Panel where T : Control, new()
     {
         protected Label label = new Label();
+        protected T body = new T();
 
-        protected SenseItem(Control body)
+        public SenseItem()
         {
             this.Height = 45;
-            body.Dock = DockStyle.Fill;
+            this.body.Dock = DockStyle.Fill;
             this.label.Dock = DockStyle.Top;
-            this.Controls.Add(body);
+            this.Controls.Add(this.body);
             this.Controls.Add(this.label);
         }
 
@@ -103,17 +104,10 @@ namespace StedySoft.SenseSDK
     /// <summary>
     /// Two lines of text.
     /// </summary>
-    public class SensePanelItem : SenseItem
+    public class SensePanelItem : SenseItem<Label>
     {
-        private Label secondary;
-
-        public SensePanelItem() : this(new Label())
+        public SensePanelItem()
         {
-        }
-
-        private SensePanelItem(Label secondary) : base(secondary)
-        {
-            this.secondary = secondary;
             this.label.Font = new Font(this.Font, FontStyle.Bold);
         }
 
@@ -125,8 +119,8 @@ namespace StedySoft.SenseSDK
 
         public string SecondaryText
         {
-            get { return this.secondary.Text; }
-            set { this.secondary.Text = value; }
+            get { return this.body.Text; }
+            set { this.body.Text = value; }
         }
     }
 
@@ -163,7 +157,7 @@ namespace StedySoft.SenseSDK
     /// <summary>
     /// A label and a drop-down list of Item.
     /// </summary>
-    public class SensePanelComboItem : SenseItem
+    public class SensePanelComboItem : SenseItem<ComboBox>
     {
         public class Item
         {
@@ -175,21 +169,14 @@ namespace StedySoft.SenseSDK
             }
         }
 
-        private ComboBox combo;
-
-        public SensePanelComboItem() : this(new ComboBox())
+        public SensePanelComboItem()
         {
-        }
-
-        private SensePanelComboItem(ComboBox combo) : base(combo)
-        {
-            this.combo = combo;
-            this.combo.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.body.DropDownStyle = ComboBoxStyle.DropDownList;
         }
 
         public ComboBox.ObjectCollection Items
         {
-            get { return this.combo.Items; }
+            get { return this.body.Items; }
         }
 
         /// <summary>
@@ -197,56 +184,34 @@ namespace StedySoft.SenseSDK
         /// </summary>
         public string SelectedText
         {
-            get { return this.combo.SelectedItem == null ? "" : ((Item)this.combo.SelectedItem).Text; }
-            set { this.combo.SelectedIndex = this.combo.Items.Cast<Item>().ToList().FindIndex(item => item.Text == value); }
+            get { return this.body.SelectedItem == null ? "" : ((Item)this.body.SelectedItem).Text; }
+            set { this.body.SelectedIndex = this.body.Items.Cast<Item>().ToList().FindIndex(item => item.Text == value); }
         }
 
         public int SelectedIndex
         {
-            get { return this.combo.SelectedIndex; }
-            set { this.combo.SelectedIndex = value; }
+            get { return this.body.SelectedIndex; }
+            set { this.body.SelectedIndex = value; }
         }
     }
 
     /// <summary>
     /// A label and a text box; Text is the box's text.
     /// </summary>
-    public class SensePanelTextboxItem : SenseItem
+    public class SensePanelTextboxItem : SenseItem<TextBox>
     {
-        private TextBox box;
-
-        public SensePanelTextboxItem() : this(new TextBox())
-        {
-        }
-
-        private SensePanelTextboxItem(TextBox box) : base(box)
-        {
-            this.box = box;
-        }
-
         public override string Text
         {
-            get { return this.box.Text; }
-            set { this.box.Text = value; }
+            get { return this.body.Text; }
+            set { this.body.Text = value; }
         }
     }
 
     /// <summary>
     /// A text above a progress bar.
     /// </summary>
-    public class SensePanelTrackbarItem : SenseItem
+    public class SensePanelTrackbarItem : SenseItem<ProgressBar>
     {
-        private ProgressBar bar;
-
-        public SensePanelTrackbarItem() : this(new ProgressBar())
-        {
-        }
-
-        private SensePanelTrackbarItem(ProgressBar bar) : base(bar)
-        {
-            this.bar = bar;
-        }
-
         public override string Text
         {
             get { return this.label.Text; }
@@ -255,8 +220,8 @@ namespace StedySoft.SenseSDK
 
         public int Value
         {
-            get { return this.bar.Value; }
-            set { this.bar.Value = value; }
+            get { return this.body.Value; }
+            set { this.body.Value = value; }
         }
 
         public void AnimateValueTo(int value)
