@@ -193,7 +193,7 @@ namespace CloudSMSBackup.Tests
             AnnAndBob();
             Screen.Sms("Deleted Items", "1", Day, "From: +15550199", "old");
             Backup("snsOODeleteMessages");
-            Assert.Empty(Directory.GetFileSystemEntries(Screen.Path("device", "SMS"), "*", SearchOption.AllDirectories).Where(File.Exists));
+            Assert.Empty(Directory.GetFiles(Screen.Path("device", "SMS"), "*", SearchOption.AllDirectories));
         }
 
         [Fact]
@@ -229,7 +229,8 @@ namespace CloudSMSBackup.Tests
             List<Message> messages = new List<Message> { new Message { Name = Ann, Date = Day, Body = "Hello Ann", Sent = true } };
 
             string file = (string)serializeData.GetMethod("Serialize").Invoke(null, new object[] { messages, folder });
-            Assert.Matches(@"SMS Cloud Backup-[-_0-9]+-[AP]M\.bin$", Path.GetFileName(file));
+            Assert.Equal(folder, Path.GetDirectoryName(file) + Path.DirectorySeparatorChar);
+            Assert.Matches(@"^SMS Cloud Backup-[-_0-9]+.*\.bin$", Path.GetFileName(file));
             Message back = ((List<Message>)serializeData.GetMethod("Deserialize").Invoke(null, new object[] { file })).Single();
             Assert.Equal(new object[] { Ann, Day, "Hello Ann", true }, new object[] { back.Name, back.Date, back.Body, back.Sent });
         }

@@ -32,7 +32,6 @@ namespace CloudSMSBackup.Tests
                 form.Shown += delegate { shown = true; };
                 Application.Run(form);
             });
-            thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }
 
