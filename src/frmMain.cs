@@ -585,12 +585,12 @@ namespace CloudSMSBackup
         }
 
         /// <summary>
-        /// Replaces every character in Path.GetInvalidPathChars with an underscore. The characters
-        /// are regex-escaped so they can sit inside one character class.
+        /// Replaces every character in Path.GetInvalidFileNameChars with an underscore. The
+        /// characters are regex-escaped so they can sit inside one character class.
         /// </summary>
         private static string MakeValidFileName(string name)
         {
-            string invRegStr = Regex.Escape(new string(Path.GetInvalidPathChars()));
+            string invRegStr = Regex.Escape(new string(Path.GetInvalidFileNameChars()));
             string regexSearch = string.Format("[{0}]", invRegStr);
             return Regex.Replace(name, regexSearch, "_");
         }

@@ -165,6 +165,15 @@ namespace CloudSMSBackup.Tests
         }
 
         [Fact]
+        public void J7_AContactNameWithASlashStillGetsItsFile()
+        {
+            Screen.Reset("SMS", "Work");
+            Screen.Sms("Inbox", "1", Day, "From: \"A/C Repair\" <+15550123>", "Booked");
+            Assert.Equal(Tuple.Create(100, "Backup Completed Successfully"), Backup());
+            Assert.Equal("A_CRepair(+15550123).txt", Screen.Mails("Work", "Outbox").Single().Item2.Single());
+        }
+
+        [Fact]
         public void J8_ZippedBackupSendsOneMailWithEveryFileAtTheZipsRoot()
         {
             AnnAndBob();
