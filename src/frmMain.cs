@@ -63,8 +63,9 @@ namespace CloudSMSBackup
         StreamWriter errorErrorWriter;
         private MAPI mapi = new MAPI();
         /// <summary>
-        /// IDs of messages older than three days, filled by consolidateMessages and used by
-        /// deleteMessages when the last three days are kept.
+        /// IDs of the messages that deleteMessages deletes, filled anew by consolidateMessages with
+        /// each message that went into the backup, or only the older ones when the last three days
+        /// are kept.
         /// </summary>
         private List<IMAPIMessageID> inboxMessageID = new List<IMAPIMessageID>();
         private List<IMAPIMessageID> sentMessageID = new List<IMAPIMessageID>();
@@ -350,37 +351,22 @@ namespace CloudSMSBackup
         }
 
         /// <summary>
-        /// Works on the same store as getMessages. With "save last 3 days" off, the inbox and sent
-        /// folders are emptied whole. With it on, only the message IDs that consolidateMessages
-        /// recorded as older than three days are deleted. The trash folder is emptied last in both
-        /// cases.
+        /// Works on the same store as getMessages. Only the message IDs that consolidateMessages
+        /// recorded are deleted from the inbox and sent folders, so a message that is not in the
+        /// backup stays. The trash folder is emptied last.
         /// </summary>
         private void deleteMessages()
         {
             IMAPIMsgStore msgStore = mapi.MessageStores.Where(name => name.DisplayName == strSmsAccount).First();
             this.Invoke(new StatusDelegate(UpdateStatus), new object[] { 70, getText("DELETE_PROGRESS") });
-            if (snsOOSaveLast3Days.Status == ItemStatus.Off)
+            foreach (IMAPIMessageID messageID in inboxMessageID)
             {
-                msgStore.ReceiveFolder.OpenFolder().EmptyFolder();
-            }
-            else
-            {
-                foreach (IMAPIMessageID messageID in inboxMessageID)
-                {
-                    msgStore.ReceiveFolder.OpenFolder().DeleteMessage(messageID);
-                }
+                msgStore.ReceiveFolder.OpenFolder().DeleteMessage(messageID);
             }
             this.Invoke(new StatusDelegate(UpdateStatus), new object[] { 80, getText("DELETE_PROGRESS") });
-            if (snsOOSaveLast3Days.Status == ItemStatus.Off)
+            foreach (IMAPIMessageID messageID in sentMessageID)
             {
-                msgStore.SentMailFolder.OpenFolder().EmptyFolder();
-            }
-            else
-            {
-                foreach (IMAPIMessageID messageID in sentMessageID)
-                {
-                    msgStore.SentMailFolder.OpenFolder().DeleteMessage(messageID);
-                }
+                msgStore.SentMailFolder.OpenFolder().DeleteMessage(messageID);
             }
             this.Invoke(new StatusDelegate(UpdateStatus), new object[] { 90, getText("DELETE_PROGRESS") });
             msgStore.TrashFolder.OpenFolder().EmptyFolder();
@@ -493,25 +479,22 @@ namespace CloudSMSBackup
         }
 
         /// <summary>
-        /// Turns the raw inbox and sent arrays into Message records and records older IDs for
-        /// deleteMessages. A message that throws while being read is logged and left out, and the
-        /// rest go on.
+        /// Turns the raw inbox and sent arrays into Message records and records their IDs, or only
+        /// the older ones, for deleteMessages. A message that throws while being read is logged and
+        /// left out of both, and the rest go on.
         /// </summary>
         private List<Message> consolidateMessages(Dictionary<string, IMAPIMessage[]> messages)
         {
             List<Message> messageList = new List<Message>();
             IMAPIMessage[] IMessage = messages["inbox"];
             IMAPIMessage[] SMessage = messages["sent"];
+            inboxMessageID.Clear();
+            sentMessageID.Clear();
 
             foreach (IMAPIMessage msg in IMessage)
             {
                 try
                 {
-                    if (msg.LocalDeliveryTime < DateTime.Now.AddDays(-3))
-                    {
-                        inboxMessageID.Add(msg.MessageID);
-                    }
-
                     Message m = new Message();
                     // The sender address is reduced to a compact key: a value such as "\"Ann Lee\"
                     // <+15550100>" becomes "AnnLee(+15550100)".
@@ -524,6 +507,10 @@ namespace CloudSMSBackup
                     }
                     m.Sent = false;
                     messageList.Add(m);
+                    if (snsOOSaveLast3Days.Status == ItemStatus.Off || msg.LocalDeliveryTime < DateTime.Now.AddDays(-3))
+                    {
+                        inboxMessageID.Add(msg.MessageID);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -534,11 +521,6 @@ namespace CloudSMSBackup
             {
                 try
                 {
-                    if (msg.LocalDeliveryTime < DateTime.Now.AddDays(-3))
-                    {
-                        sentMessageID.Add(msg.MessageID);
-                    }
-
                     Message m = new Message();
                     // A sent message is keyed by its first recipient as name without spaces plus
                     // the address in brackets. "Ann Lee" and "+15550100" give "AnnLee(+15550100)",
@@ -553,6 +535,10 @@ namespace CloudSMSBackup
                     }
                     m.Sent = true;
                     messageList.Add(m);
+                    if (snsOOSaveLast3Days.Status == ItemStatus.Off || msg.LocalDeliveryTime < DateTime.Now.AddDays(-3))
+                    {
+                        sentMessageID.Add(msg.MessageID);
+                    }
                 }
                 catch (Exception e)
                 {

@@ -206,14 +206,42 @@ namespace CloudSMSBackup.Tests
         }
 
         [Fact]
+        public void J10_ClearKeepsAMessageThatCouldNotBeReadAndOneThatCameDuringTheRun()
+        {
+            AnnAndBob();
+            Screen.Sms("Inbox", "3", Day, "", "No sender");
+            using (Screen screen = new Screen())
+            {
+                screen.Fill("Work", "me@example.com");
+                screen.Flip("snsOODeleteMessages");
+                screen.On(() =>
+                {
+                    Label status = screen.Item<Control>("snsProgress").Controls.OfType<Label>().Single();
+                    status.TextChanged += delegate
+                    {
+                        if (status.Text == "Messages added")
+                        {
+                            Screen.Sms("Inbox", "4", Day, "From: +15550199", "Late");
+                        }
+                    };
+                    return 0;
+                });
+                Assert.Equal(100, screen.Backup().Item1);
+            }
+            Assert.Equal(new[] { "3", "4" }, Directory.GetFiles(Screen.Path("device", "SMS", "Inbox")).Select(Path.GetFileName).OrderBy(name => name));
+            Assert.Empty(Directory.GetFiles(Screen.Path("device", "SMS", "Sent Items")));
+        }
+
+        [Fact]
         public void J10_SaveLast3DaysDeletesOnlyOlderMessages()
         {
             AnnAndBob();
             Screen.Sms("Inbox", "old", DateTime.Now.AddDays(-4), "From: +15550199", "old");
+            Screen.Sms("Inbox", "unread", DateTime.Now.AddDays(-4), "", "No sender");
             Screen.Sms("Sent Items", "old", DateTime.Now.AddDays(-4), "To: +15550199", "old");
             Screen.Sms("Deleted Items", "1", Day, "From: +15550199", "old");
             Backup("snsOODeleteMessages", "snsOOSaveLast3Days");
-            Assert.Equal(new[] { "1", "2" }, Directory.GetFiles(Screen.Path("device", "SMS", "Inbox")).Select(Path.GetFileName).OrderBy(name => name));
+            Assert.Equal(new[] { "1", "2", "unread" }, Directory.GetFiles(Screen.Path("device", "SMS", "Inbox")).Select(Path.GetFileName).OrderBy(name => name));
             Assert.Equal(new[] { "1" }, Directory.GetFiles(Screen.Path("device", "SMS", "Sent Items")).Select(Path.GetFileName));
             Assert.Empty(Directory.GetFiles(Screen.Path("device", "SMS", "Deleted Items")));
         }
