@@ -499,6 +499,8 @@ namespace CloudSMSBackup
 
             IMAPIMessage[] inbox = messages["inbox"];
             IMAPIMessage[] sent = messages["sent"];
+            inboxMessageID.Clear();
+            sentMessageID.Clear();
 
             foreach (IMAPIMessage m in inbox)
             {
