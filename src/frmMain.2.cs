@@ -39,7 +39,7 @@ namespace CloudSMSBackup
         SensePanelTrackbarItem snsProgress = new SensePanelTrackbarItem();
         private readonly string dataPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\data\";
         private string backupFileName = "";
-        StreamWriter errorErrorWriter;
+        StreamWriter errorWriter;
 
 
         MAPI mapi = new MAPI();
@@ -109,7 +109,7 @@ namespace CloudSMSBackup
             if (!Directory.Exists(dataPath))
                 Directory.CreateDirectory(dataPath);
 
-            errorErrorWriter = new StreamWriter(dataPath + "error.txt");
+            errorWriter = new StreamWriter(dataPath + "error.txt");
 
             snsMainList.BeginUpdate();
             snsMainList.Dock = DockStyle.Fill;
@@ -257,7 +257,7 @@ namespace CloudSMSBackup
             }
             catch (Exception ex)
             {
-                errorErrorWriter.WriteLine(ex.ToString());
+                errorWriter.WriteLine(ex.ToString());
             }
         }
 
@@ -289,7 +289,7 @@ namespace CloudSMSBackup
             }
             catch (Exception ex)
             {
-                errorErrorWriter.WriteLine(ex.ToString());
+                errorWriter.WriteLine(ex.ToString());
             }
         }
 
@@ -339,11 +339,11 @@ namespace CloudSMSBackup
             }
             catch (Exception ex)
             {
-                errorErrorWriter.WriteLine(ex.ToString());
+                errorWriter.WriteLine(ex.ToString());
             }
             finally
             {
-                errorErrorWriter.Close();
+                errorWriter.Close();
                 Application.Exit();
             }   
         }
@@ -395,7 +395,7 @@ namespace CloudSMSBackup
             }
             catch (Exception ex)
             {
-                errorErrorWriter.WriteLine(ex.ToString());
+                errorWriter.WriteLine(ex.ToString());
                 Invoke(new StatusDelegate(UpdateStatus), 0, "Backup Failed");
             }
         }

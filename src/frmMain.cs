@@ -60,7 +60,7 @@ namespace CloudSMSBackup
         /// Error log opened in Form2_Load and closed only in CleanUpAndExit; every catch in the
         /// form writes to it.
         /// </summary>
-        StreamWriter errorErrorWriter;
+        StreamWriter errorWriter;
         private MAPI mapi = new MAPI();
         /// <summary>
         /// IDs of the messages that deleteMessages deletes, filled anew by consolidateMessages with
@@ -117,7 +117,7 @@ namespace CloudSMSBackup
                 Directory.CreateDirectory(dataPath);
             }
             // This constructor overwrites the file, so each start begins a fresh error log.
-            errorErrorWriter = new StreamWriter(dataPath + "error.txt");
+            errorWriter = new StreamWriter(dataPath + "error.txt");
 
             // BeginUpdate and EndUpdate bracket all the item additions so the list is laid out
             // once.
@@ -345,7 +345,7 @@ namespace CloudSMSBackup
             }
             catch (Exception e)
             {
-                errorErrorWriter.WriteLine(e.ToString());
+                errorWriter.WriteLine(e.ToString());
                 this.Invoke(new StatusDelegate(UpdateStatus), new object[] { 0, getText("DELETE_FAILURE") });
             }
         }
@@ -514,7 +514,7 @@ namespace CloudSMSBackup
                 }
                 catch (Exception e)
                 {
-                    errorErrorWriter.WriteLine(e.StackTrace);
+                    errorWriter.WriteLine(e.StackTrace);
                 }
             }
             foreach (IMAPIMessage msg in SMessage)
@@ -542,7 +542,7 @@ namespace CloudSMSBackup
                 }
                 catch (Exception e)
                 {
-                    errorErrorWriter.WriteLine(e.StackTrace);
+                    errorWriter.WriteLine(e.StackTrace);
                 }
             }
             // Sorting by name first puts each contact's messages together; createBody depends on
@@ -607,7 +607,7 @@ namespace CloudSMSBackup
             }
             catch (Exception e)
             {
-                errorErrorWriter.WriteLine(e.ToString());
+                errorWriter.WriteLine(e.ToString());
             }
         }
 
@@ -649,7 +649,7 @@ namespace CloudSMSBackup
             }
             catch (Exception e)
             {
-                errorErrorWriter.WriteLine(e.ToString());
+                errorWriter.WriteLine(e.ToString());
             }
         }
 
@@ -715,12 +715,12 @@ namespace CloudSMSBackup
                 }
                 catch (Exception e)
                 {
-                    errorErrorWriter.WriteLine(e.ToString());
+                    errorWriter.WriteLine(e.ToString());
                 }
             }
             finally
             {
-                errorErrorWriter.Close();
+                errorWriter.Close();
                 System.Windows.Forms.Application.Exit();
             }
         }
