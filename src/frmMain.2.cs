@@ -97,14 +97,14 @@ namespace CloudSMSBackup
             this.Menu = this.mainMenu;
             this.Name = "frmMain";
             this.Text = "SMS Cloud Backup";
-            this.Load += new System.EventHandler(this.Form2_Load);
+            this.Load += new System.EventHandler(this.frmMain_Load);
             this.Closed += new System.EventHandler(this.frmMain_Closed);
             this.ResumeLayout(false);
         }
 
         #region Form Events
 
-        private void Form2_Load(object sender, EventArgs e)
+        private void frmMain_Load(object sender, EventArgs e)
         {
             if (!Directory.Exists(dataPath))
                 Directory.CreateDirectory(dataPath);

@@ -57,7 +57,7 @@ namespace CloudSMSBackup
         private string lang = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
 
         /// <summary>
-        /// Error log opened in Form2_Load and closed only in CleanUpAndExit; every catch in the
+        /// Error log opened in frmMain_Load and closed only in CleanUpAndExit; every catch in the
         /// form writes to it.
         /// </summary>
         StreamWriter errorWriter;
@@ -110,7 +110,7 @@ namespace CloudSMSBackup
         /// to them. The translation is read before any label calls getText. loadSettings runs last,
         /// once every item it sets is in the list.
         /// </summary>
-        private void Form2_Load(object sender, EventArgs e)
+        private void frmMain_Load(object sender, EventArgs e)
         {
             if (!Directory.Exists(dataPath))
             {
@@ -738,7 +738,7 @@ namespace CloudSMSBackup
 
         #region Windows Form Designer generated code
         /// <summary>
-        /// The menu texts set here are replaced with translated ones in Form2_Load.
+        /// The menu texts set here are replaced with translated ones in frmMain_Load.
         /// </summary>
         private void InitializeComponent()
         {
@@ -771,7 +771,7 @@ namespace CloudSMSBackup
             this.Menu = this.mainMenu;
             this.Name = "frmMain";
             this.Text = "SMS Cloud Backup";
-            this.Load += new System.EventHandler(this.Form2_Load);
+            this.Load += new System.EventHandler(this.frmMain_Load);
             this.Closed += new System.EventHandler(this.frmMain_Closed);
             this.ResumeLayout(false);
 
