@@ -217,7 +217,7 @@ namespace CloudSMSBackup
         }
 
         /// <summary>
-        /// Checks the inputs, stores the choices in fields and starts the backup. The flag stays
+        /// Checks the inputs, stores the choices in fields and starts the backup. inputsValid stays
         /// true only if every check passes, and each failing branch also returns at once. The
         /// recipient needs at least five characters after trimming and a Yes on the confirmation
         /// box. Settings are saved and the controls locked before the worker is queued, so a second
@@ -225,7 +225,7 @@ namespace CloudSMSBackup
         /// </summary>
         private void itemBackup_Click(object sender, EventArgs e)
         {
-            bool error = true;
+            bool inputsValid = true;
             if (snsCmbEmails.SelectedText.Trim().Length > 0)
             {
                 strAccountFrom = snsCmbEmails.SelectedText;
@@ -233,7 +233,7 @@ namespace CloudSMSBackup
             else
             {
                 SenseMessageBox.Show(getText("ERROR_FROM"), getText("INVALID_EMAIL"), SenseMessageBoxButtons.OK);
-                error = false;
+                inputsValid = false;
                 return;
             }
 
@@ -245,14 +245,14 @@ namespace CloudSMSBackup
                 }
                 else
                 {
-                    error = false;
+                    inputsValid = false;
                     return;
                 }
             }
             else
             {
                 SenseMessageBox.Show(getText("ERROR_TO"), getText("INVALID_EMAIL"), SenseMessageBoxButtons.OK);
-                error = false;
+                inputsValid = false;
                 return;
             }
 
@@ -284,7 +284,7 @@ namespace CloudSMSBackup
              }
 
 
-            if (error)
+            if (inputsValid)
             {
                 saveSettings();
                 // Read here, on the UI thread, before the worker starts; the worker only uses the
@@ -486,12 +486,12 @@ namespace CloudSMSBackup
         private List<Message> consolidateMessages(Dictionary<string, IMAPIMessage[]> messages)
         {
             List<Message> messageList = new List<Message>();
-            IMAPIMessage[] IMessage = messages["inbox"];
-            IMAPIMessage[] SMessage = messages["sent"];
+            IMAPIMessage[] inbox = messages["inbox"];
+            IMAPIMessage[] sent = messages["sent"];
             inboxMessageID.Clear();
             sentMessageID.Clear();
 
-            foreach (IMAPIMessage msg in IMessage)
+            foreach (IMAPIMessage msg in inbox)
             {
                 try
                 {
@@ -517,7 +517,7 @@ namespace CloudSMSBackup
                     errorWriter.WriteLine(e.StackTrace);
                 }
             }
-            foreach (IMAPIMessage msg in SMessage)
+            foreach (IMAPIMessage msg in sent)
             {
                 try
                 {
