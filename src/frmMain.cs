@@ -446,8 +446,7 @@ namespace CloudSMSBackup
         /// </summary>
         private Dictionary<string, string> createBody(List<Message> sortedMessages)
         {
-            string cName = "";
-            cName = sortedMessages[0].Name;
+            string cName = sortedMessages[0].Name;
             StreamWriter body = new StreamWriter(dataPath + MakeValidFileName(cName) + ".txt", false);
             Dictionary<string, string> individualMessages = new Dictionary<string, string>();
             individualMessages.Add(cName, dataPath + MakeValidFileName(cName) + ".txt");
@@ -471,7 +470,7 @@ namespace CloudSMSBackup
                 body.WriteLine(tmpMsg.Name);
                 body.WriteLine(tmpMsg.Date.ToString());
                 body.WriteLine(tmpMsg.Body);
-                body.WriteLine(("\n"));
+                body.WriteLine("\n");
             }
             body.Flush();
             body.Close();
@@ -525,8 +524,7 @@ namespace CloudSMSBackup
                     // A sent message is keyed by its first recipient as name without spaces plus
                     // the address in brackets. "Ann Lee" and "+15550100" give "AnnLee(+15550100)",
                     // so this can match the inbox key for the same contact.
-                    string n = msg.Recipients[0].Name.Trim().Replace(" ", "") + "(" + msg.Recipients[0].FullAddress.Trim() + ")";
-                    m.Name = n;
+                    m.Name = msg.Recipients[0].Name.Trim().Replace(" ", "") + "(" + msg.Recipients[0].FullAddress.Trim() + ")";
                     m.Date = msg.LocalDeliveryTime;
                     m.Body = msg.Subject;
                     if (m.Body.Length == 0)
