@@ -98,7 +98,7 @@ namespace CloudSMSBackup
         /// </summary>
         Dictionary<string, string> translation = new Dictionary<string, string>();
 
-        #region boilt-gepöt code
+        #region Boilerplate code
 
         public frmMain()
         {
@@ -723,7 +723,7 @@ namespace CloudSMSBackup
             }
         }
 
-        #region IDispose
+        #region IDisposable
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
