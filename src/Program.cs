@@ -9,6 +9,7 @@ namespace CloudSMSBackup
     static class Program
     {
         /// <summary>
+        /// The main entry point for the application.
         /// The Compact Framework runs the message loop on an MTA thread.
         /// </summary>
         [MTAThread]
